@@ -323,7 +323,7 @@ namespace RS_ST3_CS
             this.Refresh();
             PtRs232cParam param;
             // The text box holds only the port number, e.g. "1" becomes "COM1".
-            param.ComPort = "COM" + Convert.ToString(txtRscPort.Text);
+            param.ComPort = "COM" + txtRscPort.Text;
             // Combo index 0-3 (9600-57600bps) maps to codes 1-4; no selection falls back to 1.
             switch (cmbRscBaudrate.SelectedIndex)
             {
@@ -364,7 +364,7 @@ namespace RS_ST3_CS
             ret = PtRs232c.open(param);
             if (ret == 0)
             {
-                txtStatus.Text = Convert.ToString("接続成功");
+                txtStatus.Text = "接続成功";
             btn_open.Enabled = false;
             btn_label.Enabled = true;
                 btn_cancel.Enabled = true;
@@ -375,7 +375,7 @@ namespace RS_ST3_CS
             }
             else if (ret == -1)
             {
-                txtStatus.Text = Convert.ToString("接続失敗");
+                txtStatus.Text = "接続失敗";
             btn_open.Enabled = true;
            btn_label.Enabled = false;
             btn_close.Enabled = false;
@@ -384,7 +384,7 @@ namespace RS_ST3_CS
             }
             else if (ret == -2)
             {
-                txtStatus.Text = Convert.ToString("パラメータエラー");
+                txtStatus.Text = "パラメータエラー";
             btn_open.Enabled = true;
             btn_label.Enabled = false;
             btn_close.Enabled = false;
@@ -447,25 +447,25 @@ namespace RS_ST3_CS
             switch (outputResult.Ret)
             {
                 case 1:
-                    txtStatus.Text = Convert.ToString("印刷処理中");
+                    txtStatus.Text = "印刷処理中";
                     break;
                 case 6:
-                    txtStatus.Text = Convert.ToString("ラベル印刷完了(ACK)");
+                    txtStatus.Text = "ラベル印刷完了(ACK)";
                     break;
                 case 21:
-                    txtStatus.Text = Convert.ToString("ラベル印刷完了(NAK)");
+                    txtStatus.Text = "ラベル印刷完了(NAK)";
                     break;
                 case 253:
-                    txtStatus.Text = Convert.ToString("ラベル印刷中止");
+                    txtStatus.Text = "ラベル印刷中止";
                     break;
                 case 254:
-                    txtStatus.Text = Convert.ToString("タイムアウトエラー(要切断)");
+                    txtStatus.Text = "タイムアウトエラー(要切断)";
                     break;
                 case 255:
-                    txtStatus.Text = Convert.ToString("システムエラー");
+                    txtStatus.Text = "システムエラー";
                     break;
                 case 252:
-                    txtStatus.Text = Convert.ToString("未接続");
+                    txtStatus.Text = "未接続";
                     break;
             }
             btn_label.Enabled = true;
@@ -575,8 +575,8 @@ namespace RS_ST3_CS
                     break;
                 }
 
-                iStart = Convert.ToInt32(cByte[0]);
-                iEnd = Convert.ToInt32(cByte[1]);
+                iStart = cByte[0];
+                iEnd = cByte[1];
                 // Moves the upper lead-byte range down by 0x40 so it follows the 0x81-0x9F range
                 // without a gap.
                 if (iStart >= 0xE0) iStart -= 0x40;
@@ -614,7 +614,7 @@ namespace RS_ST3_CS
             boolRet = PtRs232c.close();
             if (boolRet == true)
             {
-                txtStatus.Text = Convert.ToString("切断成功");
+                txtStatus.Text = "切断成功";
                 btn_open.Enabled = true;
             btn_label.Enabled = false;
                 btn_cancel.Enabled = false;
@@ -625,7 +625,7 @@ namespace RS_ST3_CS
             }
             else if (boolRet == false)
             {
-                txtStatus.Text = Convert.ToString("切断失敗");
+                txtStatus.Text = "切断失敗";
                 btn_label.Enabled = true;
                 btn_cancel.Enabled = true;
                 btn_stop.Enabled = true;
@@ -642,34 +642,34 @@ namespace RS_ST3_CS
             switch (OutputStatus)
             {
                 case 0:
-                    txtStatus.Text = Convert.ToString("印刷受付無し");
+                    txtStatus.Text = "印刷受付無し";
                     break;
                 case 1:
-                    txtStatus.Text = Convert.ToString("印刷処理中");
+                    txtStatus.Text = "印刷処理中";
                     break;
                 case 2:
-                    txtStatus.Text = Convert.ToString("ラベルデータ送信中");
+                    txtStatus.Text = "ラベルデータ送信中";
                     break;
                 case 3:
-                    txtStatus.Text = Convert.ToString("完了待ち");
+                    txtStatus.Text = "完了待ち";
                     break;
                 case -1:
-                    txtStatus.Text = Convert.ToString("オフライン");
+                    txtStatus.Text = "オフライン";
                     break;
                 case -2:
-                    txtStatus.Text = Convert.ToString("ヘッドオープン");
+                    txtStatus.Text = "ヘッドオープン";
                     break;
                 case -3:
-                    txtStatus.Text = Convert.ToString("ペーパーエンド");
+                    txtStatus.Text = "ペーパーエンド";
                     break;
                 case -4:
-                    txtStatus.Text = Convert.ToString("リボンエンド");
+                    txtStatus.Text = "リボンエンド";
                     break;
                 case -5:
-                    txtStatus.Text = Convert.ToString("センサエラー");
+                    txtStatus.Text = "センサエラー";
                     break;
                 case -6:
-                    txtStatus.Text = Convert.ToString("カバーオープン");
+                    txtStatus.Text = "カバーオープン";
                     break;
             }
         }
@@ -690,19 +690,19 @@ namespace RS_ST3_CS
             switch (receiveData.Ret)
             {
                 case 0:
-                    txtStatus.Text = Convert.ToString("キャンセル完了");
+                    txtStatus.Text = "キャンセル完了";
                     break;
                 case 252:
-                    txtStatus.Text = Convert.ToString("未接続");
+                    txtStatus.Text = "未接続";
                     break;
                 case 253:
-                    txtStatus.Text = Convert.ToString("中止");
+                    txtStatus.Text = "中止";
                     break;
                 case 254:
-                    txtStatus.Text = Convert.ToString("タイムアウトエラー(要切断)");
+                    txtStatus.Text = "タイムアウトエラー(要切断)";
                     break;
                 case 255:
-                    txtStatus.Text = Convert.ToString("システムエラー");
+                    txtStatus.Text = "システムエラー";
                     break;
             }
             btn_label.Enabled = true;
