@@ -397,8 +397,7 @@ namespace RS_ST3_CS
         }
         private void btn_label_Click(object sender, System.EventArgs e)
         {
-            string current_box = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            string exeDir = Path.GetDirectoryName(current_box);
+            string exeDir = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
             byte[] sendData;        
             PtOutputResult outputResult;
             // Both files are looked up beside the executable, not in the working directory. These
@@ -483,8 +482,7 @@ namespace RS_ST3_CS
             string STXctrl = "\x02";
             string ESCctrl = "\x1b";
             string ETXctrl = "\x03";
-            string current_box = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            string exeDir = Path.GetDirectoryName(current_box);
+            string exeDir = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
             EPL_Cmd_BMP = exeDir + "\\sato.bmp";
             EPL_Cmd = STXctrl;
             EPL_Cmd = EPL_Cmd + ESCctrl + "A";
