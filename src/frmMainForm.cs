@@ -477,63 +477,63 @@ namespace RS_ST3_CS
         }
         private byte[] SbplData()
         {
-            string EPL_Cmd = string.Empty;
-            string EPL_Cmd_BMP;
+            string SBPL_Cmd = string.Empty;
+            string BMP_Path;
             string STXctrl = "\x02";
             string ESCctrl = "\x1b";
             string ETXctrl = "\x03";
             string exeDir = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-            EPL_Cmd_BMP = exeDir + "\\sato.bmp";
-            EPL_Cmd = STXctrl;
-            EPL_Cmd = EPL_Cmd + ESCctrl + "A";
-            EPL_Cmd = EPL_Cmd + ESCctrl + "A1V00424H0400";
-            EPL_Cmd = EPL_Cmd + ESCctrl + "KC1";
+            BMP_Path = exeDir + "\\sato.bmp";
+            SBPL_Cmd = STXctrl;
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "A";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "A1V00424H0400";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "KC1";
 
-            EPL_Cmd = EPL_Cmd + ESCctrl + "V0030" + ESCctrl + "H0010";
-            EPL_Cmd = EPL_Cmd + ESCctrl + "FW0202V0389H0389";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "V0030" + ESCctrl + "H0010";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "FW0202V0389H0389";
 
-            EPL_Cmd = EPL_Cmd + ESCctrl + "V0140" + ESCctrl + "H0040" + ESCctrl + "P00" + ESCctrl + "L0102";
-            EPL_Cmd = EPL_Cmd + ESCctrl + "K9B文字コード";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "V0140" + ESCctrl + "H0040" + ESCctrl + "P00" + ESCctrl + "L0102";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "K9B文字コード";
 
-            EPL_Cmd = EPL_Cmd + ESCctrl + "V0140" + ESCctrl + "H0240" + ESCctrl + "P00" + ESCctrl + "L0102";
-            EPL_Cmd = EPL_Cmd + ESCctrl + "X22,SAT123";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "V0140" + ESCctrl + "H0240" + ESCctrl + "P00" + ESCctrl + "L0102";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "X22,SAT123";
 
-            EPL_Cmd = EPL_Cmd + ESCctrl + "V0200" + ESCctrl + "H0040" + ESCctrl + "P00" + ESCctrl + "L0102";
-            EPL_Cmd = EPL_Cmd + ESCctrl + "K9B商品名";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "V0200" + ESCctrl + "H0040" + ESCctrl + "P00" + ESCctrl + "L0102";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "K9B商品名";
 
-            EPL_Cmd = EPL_Cmd + ESCctrl + "V0200" + ESCctrl + "H0240" + ESCctrl + "P00" + ESCctrl + "L0102";
-            EPL_Cmd = EPL_Cmd + ESCctrl + "X22,SG408R";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "V0200" + ESCctrl + "H0240" + ESCctrl + "P00" + ESCctrl + "L0102";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "X22,SG408R";
 
-            EPL_Cmd = EPL_Cmd + ESCctrl + "V0284" + ESCctrl + "H0100";
-            EPL_Cmd = EPL_Cmd + ESCctrl + "D102080*SAT123*";
-            EPL_Cmd = EPL_Cmd + ESCctrl + "%0" + ESCctrl + "V0370" + ESCctrl + "H0100" + ESCctrl + "P00" + ESCctrl + "L0101";
-            EPL_Cmd = EPL_Cmd + ESCctrl + "X22,*SAT123*";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "V0284" + ESCctrl + "H0100";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "D102080*SAT123*";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "%0" + ESCctrl + "V0370" + ESCctrl + "H0100" + ESCctrl + "P00" + ESCctrl + "L0101";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "X22,*SAT123*";
 
-            System.IO.FileInfo cFileInfo = new System.IO.FileInfo(EPL_Cmd_BMP);
+            System.IO.FileInfo cFileInfo = new System.IO.FileInfo(BMP_Path);
             var nFileLen = cFileInfo.Length;
 
-            EPL_Cmd = EPL_Cmd + ESCctrl + "%0" + ESCctrl + "V0060" + ESCctrl + "H0080";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "%0" + ESCctrl + "V0060" + ESCctrl + "H0080";
             // The size field is the bitmap's byte count padded to at least five digits, e.g. a
             // 1234-byte file gives "GM01234,"; the raw image bytes must follow this comma
             // directly.
-            EPL_Cmd = EPL_Cmd + ESCctrl + "GM" + String.Format("{0:00000}", nFileLen) + ",";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "GM" + String.Format("{0:00000}", nFileLen) + ",";
 
             // The command text holds Japanese strings, so it is encoded as Shift_JIS; the bitmap
             // bytes are added raw afterwards because they are binary and must not pass through a
             // text encoding.
-            byte[] byteData1 = Encoding.GetEncoding("Shift_JIS").GetBytes(EPL_Cmd);
+            byte[] byteData1 = Encoding.GetEncoding("Shift_JIS").GetBytes(SBPL_Cmd);
             System.IO.FileStream fs
-            = new System.IO.FileStream(EPL_Cmd_BMP, System.IO.FileMode.Open,
+            = new System.IO.FileStream(BMP_Path, System.IO.FileMode.Open,
             System.IO.FileAccess.Read);
             byte[] byteData2 = new byte[fs.Length];
             fs.Read(byteData2, 0, byteData2.Length);
             fs.Close();
 
-            EPL_Cmd = ESCctrl + "Q1";
-            EPL_Cmd = EPL_Cmd + ESCctrl + "Z";
-            EPL_Cmd = EPL_Cmd + ETXctrl;
+            SBPL_Cmd = ESCctrl + "Q1";
+            SBPL_Cmd = SBPL_Cmd + ESCctrl + "Z";
+            SBPL_Cmd = SBPL_Cmd + ETXctrl;
 
-            byte[] byteData3 = Encoding.GetEncoding("Shift_JIS").GetBytes(EPL_Cmd);
+            byte[] byteData3 = Encoding.GetEncoding("Shift_JIS").GetBytes(SBPL_Cmd);
 
             // Final layout is header text, then bitmap bytes, then trailer text, in that order, so
             // the image sits exactly where the size field announced it.
