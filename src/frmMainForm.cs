@@ -552,20 +552,20 @@ namespace RS_ST3_CS
         /// hold only double-byte characters before it, since a single-byte character has no
         /// cByte[1].
         /// </summary>
-        public static string KanjiConv(string strSiftJis)
+        public static string KanjiConv(string strShiftJis)
         {
 
-            Encoding cSiftJis = Encoding.GetEncoding("Shift_JIS");
+            Encoding cShiftJis = Encoding.GetEncoding("Shift_JIS");
             string strResult;
             int iChan;
             int iStart;
             int iEnd;
 
             strResult = "";
-            for (iChan = 0; iChan < strSiftJis.Length; iChan++)
+            for (iChan = 0; iChan < strShiftJis.Length; iChan++)
             {
-                var cchar = strSiftJis.Substring(iChan, 1);
-                var cByte = cSiftJis.GetBytes(cchar);
+                var cchar = strShiftJis.Substring(iChan, 1);
+                var cByte = cShiftJis.GetBytes(cchar);
                 string cNon = BitConverter.ToString(cByte);
 
                 if (cNon == "20")
